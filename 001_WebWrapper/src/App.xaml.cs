@@ -17,6 +17,8 @@ using static System.Reflection.IntrospectionExtensions;
 using AppCenterAnalytics = Microsoft.AppCenter.Analytics.Analytics;
 using Application = Xamarin.Forms.Application;
 using Holion.Xam;
+using WebWrapper.Integrations;
+using WebWrapper.PushNotification;
 
 [assembly: XamlCompilation(XamlCompilationOptions.Compile)]
 namespace WebWrapper
@@ -154,7 +156,7 @@ namespace WebWrapper
             if (Interlocked.CompareExchange(ref _isInitialized, 1, 0) != 0)
                 return;
 
-            ConfigurationManager.Initialise(GetTypeInfo(typeof(App)).Assembly.GetManifestResourceStream(@"WebWrapper.App.config"));
+            ConfigurationManager.Initialise(typeof(App).GetTypeInfo().Assembly.GetManifestResourceStream(@"WebWrapper.App.config"));
 
             // An empty value means no id yet; the new id is stored so later starts reuse it.
             if ((Preferences.Get("installationId", "")) == "")
@@ -163,6 +165,12 @@ namespace WebWrapper
             string installId = Preferences.Get("installationId", "");
 
             ConfigureLogging(platformInitializer, installId);
+
+            // Created now, so a notification that launched the app is held until the page's
+            // integration is set.
+            LocalPushNotification.LocalPushNotificationHandlers();
+            _ = FirebasePushNotification.Instance;
+            DependencyService.Register<IGeofenceStateService, GeofenceStateService>();
         }
     }
 }

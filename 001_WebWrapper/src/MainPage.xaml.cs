@@ -4,6 +4,9 @@ using System.ComponentModel;
 using System.Linq;
 using WebWrapper.Effects;
 using WebWrapper.HybridWebView;
+using WebWrapper.Integrations;
+using WebWrapper.PushNotification;
+using WebWrapper.QrScanner;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 namespace WebWrapper
@@ -59,6 +62,7 @@ namespace WebWrapper
 
             HybridWebView.HybridWebView webView = new HybridWebView.HybridWebView { Uri = Source.ToString() };
             WebView = webView;
+            RegisterIntegrations(webView);
 
             async void OnNavigated(object sender, WebNavigatedEventArgs e)
             {
@@ -71,6 +75,30 @@ namespace WebWrapper
             }
 
             webView.Navigated += OnNavigated;
+        }
+
+        /// <summary>
+        /// Creates the integrations afresh with their bridges on this web view, lets the page's
+        /// script call them, and tells the page their methods after every navigation.
+        /// </summary>
+        void RegisterIntegrations(HybridWebView.HybridWebView webView)
+        {
+            Func<IIntegration, IJavascriptEvaluator, object> getBridge = (integration, evaluator) => new IntegrationBridge(integration, evaluator);
+            var pushNotification = new PushNotificationIntegration(getBridge);
+            var qrScanner = new QrScannerIntegration(getBridge);
+
+            IntegrationManager.Instance.RemoveAllIntegrations();
+            foreach (IIntegration integration in new IIntegration[] { new AppIntegration(getBridge), new CalendarIntegration(getBridge), new GeofenceIntegration(getBridge), pushNotification, qrScanner })
+            {
+                IntegrationManager.Instance.AddIntegration(integration);
+                integration.GetBridge(webView);
+            }
+            FirebasePushNotification.Instance.PushNotificationIntegration = pushNotification;
+            QrScannerService.Instance.QrScannerIntegration = qrScanner;
+
+            webView.RegisterAction((call, arguments) => IntegrationBridge.Dispatch(webView, call, arguments));
+            webView.Navigated += (sender, e) => IntegrationManager.Instance.ForAllIntegrations(
+                integration => ((IntegrationBridge)integration.GetBridge(webView)).Register());
         }
 
         protected override bool OnBackButtonPressed()

@@ -8,5 +8,14 @@ namespace WebWrapper.Droid {
 		static Resource() {
 			global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 		}
+        
+        public partial class Style {
+            static Style() {
+                Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Style() {
+            }
+        }
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using WebWrapper.Integrations;
 using Xamarin.Forms;
 
 namespace WebWrapper.HybridWebView
@@ -6,7 +7,7 @@ namespace WebWrapper.HybridWebView
     /// <summary>
     /// Web view that lets page script call back into native code through two registered callbacks.
     /// </summary>
-    public class HybridWebView : WebView
+    public class HybridWebView : WebView, IJavascriptEvaluator
     {
         /// <summary>
         /// Bound one way, so the view does not write changes back to the source.

@@ -33,11 +33,10 @@ namespace WebWrapper.Integrations
             Log.Logger.Information("RequestCameraAccess called");
             try
             {
-                // The permission request is not awaited, so this returns true before the user
-                // answers.
-                await MainThread.InvokeOnMainThreadAsync(() =>
+                // Answers once the user has answered the permission request.
+                await MainThread.InvokeOnMainThreadAsync(async () =>
                 {
-                    _ = Permissions.RequestAsync<Permissions.Camera>();
+                    await Permissions.RequestAsync<Permissions.Camera>();
                 });
                 return true;
             }

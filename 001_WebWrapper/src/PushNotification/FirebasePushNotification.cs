@@ -53,9 +53,9 @@ namespace WebWrapper.PushNotification
                     integration = value;
                     if (notificationOpenedEventData != null)
                     {
-                        // The stored data is never cleared, so assigning the integration again
-                        // replays the same notification.
+                        // Cleared once replayed, so a later integration does not get it again.
                         integration.PublishNotification(notificationOpenedEventData, false);
+                        notificationOpenedEventData = null;
                     }
                 }
                 catch (Exception e)

@@ -38,8 +38,15 @@ namespace WebWrapper.PushNotification
             };
         }
 
+        /// <summary>
+        /// Opens the route in the main page's web view: absolute, or relative to the page shown.
+        /// </summary>
         private static void NavigateTo(string route)
         {
+            if (Application.Current.MainPage is MainPage mainPage)
+            {
+                mainPage.Source = new Uri(mainPage.Source, route);
+            }
         }
 
         public static void SendLocalPushNotification(string title, string description, Dictionary<string, string> returningData)

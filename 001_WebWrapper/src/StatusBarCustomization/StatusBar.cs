@@ -1,5 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
+using PlatformConfiguration = Xamarin.Forms.PlatformConfiguration;
 
 namespace WebWrapper.StatusBarCustomization
 {

@@ -1,0 +1,236 @@
+// The phone stand-in: does for the app what Android and Forms' platform do on a device, and takes the
+// user's commands. See README.md.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Holion.Xam;
+using Newtonsoft.Json;
+using Plugin.FirebasePushNotification;
+using Plugin.LocalNotification;
+using Serilog;
+using WebWrapper.Calendar;
+using WebWrapper.Integrations;
+using WebWrapper.Interfaces;
+using WebWrapper.PushNotification;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using ZXing;
+using ZXing.Common;
+using ZXing.Net.Mobile.Forms;
+using ZXing.QrCode;
+
+namespace WebWrapper.Phone
+{
+    /// <summary>
+    /// Hosts the app: the platform, the device services, the pages shown and the user's commands.
+    /// </summary>
+    public class Phone : IPlatformInitializer
+    {
+        readonly TextWriter _output;
+        readonly MainLoop _loop;
+        readonly PhoneGeofencing _geofencing;
+        App _app;
+        HybridWebView.HybridWebView _webView;
+        NotificationRequest _lastNotification;
+
+        public Phone(TextWriter output)
+        {
+            _output = output;
+            _loop = new MainLoop(Print);
+            Device.PlatformServices = new PhonePlatform(_loop, Print);
+            DependencyService.Register<ISystemResourcesProvider, PhoneResources>();
+            Registrar.ExtraAssemblies = new[] { typeof(Xamarin.Forms.Xaml.Extensions).Assembly };
+            Registrar.RegisterAll(new Type[0]);
+
+            _geofencing = new PhoneGeofencing(Print);
+            DependencyService.RegisterSingleton<ICalendar>(new PhoneCalendar(Print));
+            DependencyService.RegisterSingleton<IGeofencing>(_geofencing);
+            DependencyService.RegisterSingleton<IApp>(new PhoneApp(Path.Combine(Path.GetTempPath(), "webwrapper-phone", "Downloads"), Print));
+            DependencyService.RegisterSingleton<IPushNotification>(new PhonePushNotification());
+            NotificationCenter.Current.NotificationReceived += args => _lastNotification = args.Request;
+        }
+
+        /// <summary>
+        /// Every script the app ran in the page, in order.
+        /// </summary>
+        public List<string> Scripts { get; } = new List<string>();
+
+        public App App => _app;
+
+        /// <summary>
+        /// The platform's part in the app's logging: a console sink.
+        /// </summary>
+        public Func<LoggerConfiguration, LoggerConfiguration> ConfigureLogging =>
+            configuration => configuration.WriteTo.Console(outputTemplate: "[{Level:u3}] {Message:lj} {Properties}{NewLine}{Exception}");
+
+        /// <summary>
+        /// Creates and starts the app; the launch commands run before the start, as a link or a
+        /// notification tap that launched it.
+        /// </summary>
+        public void Start(IEnumerable<string> launchCommands)
+        {
+            _app = new App(this);
+            _app.ModalPushed += (sender, e) => e.Modal.SendAppearing();
+            _app.ModalPopped += (sender, e) => e.Modal.SendDisappearing();
+            _app.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(Application.MainPage))
+                {
+                    Show(_app.MainPage);
+                }
+            };
+            foreach (string command in launchCommands)
+            {
+                Run(command);
+            }
+            _app.SendStart();
+            Show(_app.MainPage);
+            _loop.Settle();
+        }
+
+        /// <summary>
+        /// Runs one command of the user, then lets the app finish what it started.
+        /// </summary>
+        public void Run(string line)
+        {
+            string[] parts = line.Trim().Split(new[] { ' ' }, 2);
+            string command = parts[0];
+            string argument = parts.Length > 1 ? parts[1].Trim() : "";
+            switch (command)
+            {
+                case "":
+                    return;
+                case "link":
+                    _app.SendOnAppLinkRequestReceived(new Uri(argument));
+                    break;
+                case "sleep":
+                    _app.SendSleep();
+                    break;
+                case "resume":
+                    _app.SendResume();
+                    break;
+                case "back":
+                    Back();
+                    break;
+                case "wait":
+                    _loop.Pump(TimeSpan.FromSeconds(double.Parse(argument, System.Globalization.CultureInfo.InvariantCulture)), () => false);
+                    break;
+                case "push":
+                    CrossFirebasePushNotification.Current.Receive(JsonConvert.DeserializeObject<Dictionary<string, object>>(argument));
+                    break;
+                case "open":
+                    CrossFirebasePushNotification.Current.Open(JsonConvert.DeserializeObject<Dictionary<string, object>>(argument));
+                    break;
+                case "scan":
+                    Scan(argument);
+                    break;
+                case "enter":
+                    _geofencing.Enter(argument);
+                    break;
+                case "tap":
+                    if (_lastNotification == null)
+                    {
+                        Print("tap: no notification was shown");
+                        break;
+                    }
+                    NotificationCenter.Current.Tap(_lastNotification);
+                    break;
+                default:
+                    if (!command.Contains('.') || _webView == null)
+                    {
+                        Print($"unknown command: {command}");
+                        break;
+                    }
+                    CallNative(command, argument);
+                    break;
+            }
+            _loop.Settle();
+        }
+
+        public void Print(string line)
+        {
+            lock (_output)
+            {
+                _output.WriteLine(line);
+            }
+        }
+
+        internal void PageGot(string script)
+        {
+            Scripts.Add(script);
+            Print($"page: {script}");
+        }
+
+        /// <summary>
+        /// The page's script calls native; the phone waits for the page to get the answer.
+        /// </summary>
+        void CallNative(string call, string arguments)
+        {
+            string quoted = JsonConvert.ToString(call);
+            int seen = Scripts.Count;
+            _webView.InvokeAction(call, arguments == "" ? null : arguments);
+            if (!_loop.Pump(TimeSpan.FromSeconds(10), () => Scripts.Skip(seen).Any(
+                script => script.StartsWith($"webWrapper.onResult({quoted}") || script.StartsWith($"webWrapper.onError({quoted}"))))
+            {
+                Print($"{call}: no answer");
+            }
+        }
+
+        /// <summary>
+        /// Shows a main page the app set; its web view gets the phone's renderer.
+        /// </summary>
+        void Show(Page page)
+        {
+            page.DescendantAdded += (sender, e) =>
+            {
+                if (e.Element is HybridWebView.HybridWebView webView)
+                {
+                    _webView = webView;
+                    new PhoneWebView(webView, this);
+                }
+            };
+            page.SendAppearing();
+        }
+
+        /// <summary>
+        /// Presses back on the top modal page, if any, else on the main page; a press the page leaves
+        /// to the platform closes the modal page, or the app.
+        /// </summary>
+        void Back()
+        {
+            Page top = _app.MainPage.Navigation.ModalStack.LastOrDefault() ?? _app.MainPage;
+            if (top.SendBackButtonPressed())
+            {
+                return;
+            }
+            Print("back: left to the platform");
+            if (top != _app.MainPage)
+            {
+                _ = _app.MainPage.Navigation.PopModalAsync();
+            }
+        }
+
+        /// <summary>
+        /// The camera of the open scan page sees a QR code holding the text.
+        /// </summary>
+        void Scan(string text)
+        {
+            ZXingScannerView camera = ((_app.MainPage.Navigation.ModalStack.LastOrDefault() as ContentPage)?.Content as Layout<View>)?
+                .Children.OfType<ZXingScannerView>().FirstOrDefault();
+            if (camera == null)
+            {
+                Print("scan: no camera is open");
+                return;
+            }
+            const int size = 240;
+            BitMatrix code = new QRCodeWriter().encode(text, BarcodeFormat.QR_CODE, size, size);
+            var pixels = new byte[size * size];
+            for (int i = 0; i < pixels.Length; i++)
+            {
+                pixels[i] = code[i % size, i / size] ? (byte)0 : (byte)255;
+            }
+            camera.AnalyzeFrame(new RGBLuminanceSource(pixels, size, size, RGBLuminanceSource.BitmapFormat.Gray8));
+        }
+    }
+}

@@ -87,7 +87,7 @@ namespace WebWrapper.Phone
         public object DeleteEvent(string eventId)
         {
             return _events.RemoveAll(e => e.EventId == eventId) > 0
-                ? new { Success = true, Error = (string)null }
+                ? (object)new { Success = true }
                 : new { Success = false, Error = $"No event with id '{eventId}'" };
         }
     }

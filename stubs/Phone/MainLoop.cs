@@ -66,12 +66,12 @@ namespace WebWrapper.Phone
         }
 
         /// <summary>
-        /// Runs posted work until none has come for a moment.
+        /// Runs posted work until no animation runs and no work has come for a moment.
         /// </summary>
         public void Settle()
         {
             _sinceWork.Restart();
-            Pump(TimeSpan.FromSeconds(30), () => _sinceWork.ElapsedMilliseconds > 60);
+            Pump(TimeSpan.FromSeconds(30), () => _sinceWork.ElapsedMilliseconds > 60 && !PhoneTicker.IsRunning);
         }
     }
 
@@ -137,7 +137,7 @@ namespace WebWrapper.Phone
 
         public IIsolatedStorageFile GetUserStoreForApplication()
         {
-            throw new NotSupportedException("The phone has no isolated storage.");
+            return new PhoneStorage(Path.Combine(Path.GetTempPath(), "webwrapper-phone", "Storage"));
         }
 
         public void OpenUriAction(Uri uri)
@@ -176,7 +176,9 @@ namespace WebWrapper.Phone
     /// </summary>
     class PhoneTicker : Ticker
     {
-        Timer _timer;
+        static Timer _timer;
+
+        public static bool IsRunning => _timer != null;
 
         protected override void EnableTimer()
         {
@@ -188,6 +190,32 @@ namespace WebWrapper.Phone
             _timer?.Dispose();
             _timer = null;
         }
+    }
+
+    /// <summary>
+    /// The app's own storage: a folder of this machine.
+    /// </summary>
+    class PhoneStorage : IIsolatedStorageFile
+    {
+        readonly string _root;
+
+        public PhoneStorage(string root)
+        {
+            _root = root;
+        }
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Path.Combine(_root, path)));
+
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Path.Combine(_root, path)));
+
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Path.Combine(_root, path)));
+
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Path.Combine(_root, path))));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.None);
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
+            Task.FromResult<Stream>(new FileStream(Path.Combine(_root, path), mode, access, share));
     }
 
     /// <summary>

@@ -194,20 +194,14 @@ namespace WebWrapper.Phone
         }
 
         /// <summary>
-        /// Presses back on the top modal page, if any, else on the main page; a press the page leaves
-        /// to the platform closes the modal page, or the app.
+        /// Presses back on the top modal page, if any, else on the main page.
         /// </summary>
         void Back()
         {
             Page top = _app.MainPage.Navigation.ModalStack.LastOrDefault() ?? _app.MainPage;
-            if (top.SendBackButtonPressed())
+            if (!top.SendBackButtonPressed())
             {
-                return;
-            }
-            Print("back: left to the platform");
-            if (top != _app.MainPage)
-            {
-                _ = _app.MainPage.Navigation.PopModalAsync();
+                Print("back: left to the platform");
             }
         }
 

@@ -166,9 +166,9 @@ namespace WebWrapper
 
             ConfigureLogging(platformInitializer, installId);
 
+            LocalPushNotification.LocalPushNotificationHandlers();
             // Created now, so a notification that launched the app is held until the page's
             // integration is set.
-            LocalPushNotification.LocalPushNotificationHandlers();
             _ = FirebasePushNotification.Instance;
             DependencyService.Register<IGeofenceStateService, GeofenceStateService>();
         }

@@ -130,6 +130,14 @@ namespace Xamarin.Essentials
         public class LocationAlways : BasePermission
         {
         }
+
+        public class CalendarWrite : BasePermission
+        {
+        }
+
+        public class StorageWrite : BasePermission
+        {
+        }
     }
 
     public enum BrowserLaunchMode

@@ -11,35 +11,12 @@ using WebWrapper.Integrations;
 using WebWrapper.Interfaces;
 using WebWrapper.Models;
 using WebWrapper.PushNotification;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using GeofenceModel = WebWrapper.Models.GeofenceModel;
 
 namespace WebWrapper.Phone
 {
-    /// <summary>
-    /// A permission of the phone's own: unknown until asked; the user answers a moment later, granting it.
-    /// </summary>
-    class Consent
-    {
-        readonly string _name;
-        readonly Action<string> _print;
-
-        public Consent(string name, Action<string> print)
-        {
-            _name = name;
-            _print = print;
-        }
-
-        public bool IsGranted { get; private set; }
-
-        public async Task<bool> AskAsync()
-        {
-            _print($"permission asked: {_name}");
-            await Task.Delay(300);
-            return IsGranted = true;
-        }
-    }
-
     /// <summary>
     /// The device calendar, in memory, with two calendars; it assigns the ids of new events.
     /// </summary>
@@ -51,17 +28,11 @@ namespace WebWrapper.Phone
             new CalendarModel { Id = "2", Name = "Work", AccountName = "phone", AccountType = "local" }
         };
         readonly List<Event> _events = new List<Event>();
-        readonly Consent _access;
         int _lastEventId;
 
-        public PhoneCalendar(Action<string> print)
-        {
-            _access = new Consent("Calendar", print);
-        }
+        public async Task<bool> IsAccessGrantedAsync() => await Permissions.CheckStatusAsync<Permissions.CalendarWrite>() == PermissionStatus.Granted;
 
-        public Task<bool> IsAccessGrantedAsync() => Task.FromResult(_access.IsGranted);
-
-        public Task<bool> RequestAccessAsync() => _access.AskAsync();
+        public async Task<bool> RequestAccessAsync() => await Permissions.RequestAsync<Permissions.CalendarWrite>() == PermissionStatus.Granted;
 
         public IEnumerable<CalendarModel> GetCalendars() => _calendars;
 
@@ -162,13 +133,11 @@ namespace WebWrapper.Phone
     class PhoneApp : IApp
     {
         readonly Action<string> _print;
-        readonly Consent _storage;
 
         public PhoneApp(string downloads, Action<string> print)
         {
             Downloads = downloads;
             _print = print;
-            _storage = new Consent("Storage", print);
         }
 
         public string Downloads { get; }
@@ -188,9 +157,9 @@ namespace WebWrapper.Phone
             _print($"downloaded: {path}");
         }
 
-        public Task<bool> IsStorageAccessGranted() => Task.FromResult(_storage.IsGranted);
+        public async Task<bool> IsStorageAccessGranted() => await Permissions.CheckStatusAsync<Permissions.StorageWrite>() == PermissionStatus.Granted;
 
-        public Task<bool> RequestStorageAccessGranted() => _storage.AskAsync();
+        public async Task<bool> RequestStorageAccessGranted() => await Permissions.RequestAsync<Permissions.StorageWrite>() == PermissionStatus.Granted;
     }
 
     /// <summary>

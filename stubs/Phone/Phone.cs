@@ -30,7 +30,6 @@ namespace WebWrapper.Phone
         readonly TextWriter _output;
         readonly MainLoop _loop;
         readonly PhoneGeofencing _geofencing;
-        App _app;
         HybridWebView.HybridWebView _webView;
         NotificationRequest _lastNotification;
 
@@ -44,7 +43,7 @@ namespace WebWrapper.Phone
             Registrar.RegisterAll(new Type[0]);
 
             _geofencing = new PhoneGeofencing(Print);
-            DependencyService.RegisterSingleton<ICalendar>(new PhoneCalendar(Print));
+            DependencyService.RegisterSingleton<ICalendar>(new PhoneCalendar());
             DependencyService.RegisterSingleton<IGeofencing>(_geofencing);
             DependencyService.RegisterSingleton<IApp>(new PhoneApp(Path.Combine(Path.GetTempPath(), "webwrapper-phone", "Downloads"), Print));
             DependencyService.RegisterSingleton<IPushNotification>(new PhonePushNotification());
@@ -56,7 +55,7 @@ namespace WebWrapper.Phone
         /// </summary>
         public List<string> Scripts { get; } = new List<string>();
 
-        public App App => _app;
+        public App App { get; private set; }
 
         /// <summary>
         /// The platform's part in the app's logging: a console sink.
@@ -70,22 +69,22 @@ namespace WebWrapper.Phone
         /// </summary>
         public void Start(IEnumerable<string> launchCommands)
         {
-            _app = new App(this);
-            _app.ModalPushed += (sender, e) => e.Modal.SendAppearing();
-            _app.ModalPopped += (sender, e) => e.Modal.SendDisappearing();
-            _app.PropertyChanged += (sender, e) =>
+            App = new App(this);
+            App.ModalPushed += (sender, e) => e.Modal.SendAppearing();
+            App.ModalPopped += (sender, e) => e.Modal.SendDisappearing();
+            App.PropertyChanged += (sender, e) =>
             {
                 if (e.PropertyName == nameof(Application.MainPage))
                 {
-                    Show(_app.MainPage);
+                    Show(App.MainPage);
                 }
             };
             foreach (string command in launchCommands)
             {
                 Run(command);
             }
-            _app.SendStart();
-            Show(_app.MainPage);
+            App.SendStart();
+            Show(App.MainPage);
             _loop.Settle();
         }
 
@@ -102,13 +101,13 @@ namespace WebWrapper.Phone
                 case "":
                     return;
                 case "link":
-                    _app.SendOnAppLinkRequestReceived(new Uri(argument));
+                    App.SendOnAppLinkRequestReceived(new Uri(argument));
                     break;
                 case "sleep":
-                    _app.SendSleep();
+                    App.SendSleep();
                     break;
                 case "resume":
-                    _app.SendResume();
+                    App.SendResume();
                     break;
                 case "back":
                     Back();
@@ -169,7 +168,7 @@ namespace WebWrapper.Phone
         {
             string quoted = JsonConvert.ToString(call);
             int seen = Scripts.Count;
-            _webView.InvokeAction(call, arguments == "" ? null : arguments);
+            _webView.InvokeAction(call, arguments);
             if (!_loop.Pump(TimeSpan.FromSeconds(10), () => Scripts.Skip(seen).Any(
                 script => script.StartsWith($"webWrapper.onResult({quoted}") || script.StartsWith($"webWrapper.onError({quoted}"))))
             {
@@ -198,7 +197,7 @@ namespace WebWrapper.Phone
         /// </summary>
         void Back()
         {
-            Page top = _app.MainPage.Navigation.ModalStack.LastOrDefault() ?? _app.MainPage;
+            Page top = App.MainPage.Navigation.ModalStack.LastOrDefault() ?? App.MainPage;
             if (!top.SendBackButtonPressed())
             {
                 Print("back: left to the platform");
@@ -210,7 +209,7 @@ namespace WebWrapper.Phone
         /// </summary>
         void Scan(string text)
         {
-            ZXingScannerView camera = ((_app.MainPage.Navigation.ModalStack.LastOrDefault() as ContentPage)?.Content as Layout<View>)?
+            ZXingScannerView camera = ((App.MainPage.Navigation.ModalStack.LastOrDefault() as ContentPage)?.Content as Layout<View>)?
                 .Children.OfType<ZXingScannerView>().FirstOrDefault();
             if (camera == null)
             {

@@ -31,7 +31,8 @@ namespace WebWrapper.Tests
             Phone.Run(command);
             string call = command.Split(' ')[0];
             string answer = Phone.Scripts.Last(script => script.StartsWith($"webWrapper.onResult(\"{call}\"") || script.StartsWith($"webWrapper.onError(\"{call}\""));
-            string value = answer.Substring(answer.IndexOf("\", ") + 3).TrimEnd(')');
+            int start = answer.IndexOf("\", ") + 3;
+            string value = answer.Substring(start, answer.Length - start - 1);
             return answer.StartsWith("webWrapper.onError") ? "error: " + value : value;
         }
 

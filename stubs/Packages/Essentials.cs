@@ -90,11 +90,17 @@ namespace Xamarin.Essentials
     }
 
     /// <summary>
-    /// Permissions are unknown until requested; the user answers a request a moment later, granting it.
+    /// Permissions are unknown until requested; the user answers a request a moment later, granting it
+    /// unless the phone's user chose to deny it.
     /// </summary>
     public static class Permissions
     {
         static readonly Dictionary<Type, PermissionStatus> Statuses = new Dictionary<Type, PermissionStatus>();
+
+        /// <summary>
+        /// The user's answer to the next request.
+        /// </summary>
+        public static PermissionStatus NextAnswer { get; set; } = PermissionStatus.Granted;
 
         public static Task<PermissionStatus> CheckStatusAsync<TPermission>() where TPermission : BasePermission
         {
@@ -110,9 +116,11 @@ namespace Xamarin.Essentials
             await Task.Delay(300);
             lock (Statuses)
             {
-                Statuses[typeof(TPermission)] = PermissionStatus.Granted;
+                PermissionStatus answer = NextAnswer;
+                NextAnswer = PermissionStatus.Granted;
+                Statuses[typeof(TPermission)] = answer;
+                return answer;
             }
-            return PermissionStatus.Granted;
         }
 
         public abstract class BasePermission

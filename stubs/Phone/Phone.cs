@@ -121,6 +121,9 @@ namespace WebWrapper.Phone
                 case "open":
                     CrossFirebasePushNotification.Current.Open(JsonConvert.DeserializeObject<Dictionary<string, object>>(argument));
                     break;
+                case "deny":
+                    Xamarin.Essentials.Permissions.NextAnswer = Xamarin.Essentials.PermissionStatus.Denied;
+                    break;
                 case "scan":
                     Scan(argument);
                     break;

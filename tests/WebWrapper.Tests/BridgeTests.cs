@@ -31,6 +31,10 @@ namespace WebWrapper.Tests
             Call("app.resetAppUrl");
             Call("app.restartApp");
             Assert.Equal("navigated: https://app.webapp.example/", LastNavigation);
+            Call("app.setAppUrl [\"shifts/8\"]");
+            Call("app.restartApp");
+            Assert.Equal("navigated: https://app.webapp.example/", LastNavigation);
+            Assert.DoesNotContain("crash:", Output.ToString());
 
             string file = Path.GetTempFileName();
             File.WriteAllText(file, "report");

@@ -76,6 +76,8 @@ namespace WebWrapper.Tests
         {
             Start();
             Assert.Equal("false", Call("qrScanner.isCameraAccessGranted"));
+            Phone.Run("deny");
+            Assert.Equal("false", Call("qrScanner.requestCameraAccess"));
             Assert.Equal("true", Call("qrScanner.requestCameraAccess"));
             Assert.Equal("true", Call("qrScanner.isCameraAccessGranted"));
 

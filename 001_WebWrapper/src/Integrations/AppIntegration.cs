@@ -30,7 +30,7 @@ namespace WebWrapper.Integrations
 
         /// <summary>
         /// Builds a new main page from the saved address, falling back to the default when none is
-        /// saved.
+        /// saved or it is not absolute.
         /// </summary>
         public void RestartApp()
         {
@@ -39,7 +39,7 @@ namespace WebWrapper.Integrations
                 Log.Logger.Information("Restarting app");
                 var mainPage = new MainPage();
                 var url = Preferences.Get("Url", "https://app.webapp.example");
-                mainPage.Source = new Uri(url);
+                mainPage.Source = Uri.TryCreate(url, UriKind.Absolute, out Uri uri) ? uri : new Uri("https://app.webapp.example");
                 Xamarin.Forms.Application.Current.MainPage = mainPage;
             });
         }

@@ -66,7 +66,7 @@ namespace WebWrapper.Integrations
             }
             catch (Exception ex)
             {
-                Log.Logger.Error("Error checking status of location permission", ex);
+                Log.Logger.Error(ex, "Error checking status of location permission");
                 // Failures return Success false with the message instead of throwing to the
                 // script.
                 return new { Success = false, Error = ex.Message };

@@ -33,16 +33,17 @@ namespace WebWrapper.Integrations
             Log.Logger.Information("RequestCameraAccess called");
             try
             {
-                // Answers once the user has answered the permission request.
+                // Answers once the user has answered the permission request: true only when granted.
+                var status = PermissionStatus.Unknown;
                 await MainThread.InvokeOnMainThreadAsync(async () =>
                 {
-                    await Permissions.RequestAsync<Permissions.Camera>();
+                    status = await Permissions.RequestAsync<Permissions.Camera>();
                 });
-                return true;
+                return status == PermissionStatus.Granted;
             }
             catch (Exception ex)
             {
-                Log.Logger.Error("error gaining access to camera", ex);
+                Log.Logger.Error(ex, "error gaining access to camera");
                 return false;
             }
         }
@@ -74,7 +75,7 @@ namespace WebWrapper.Integrations
             }
             catch (Exception ex)
             {
-                Log.Logger.Error("error starting qrscanner", ex);
+                Log.Logger.Error(ex, "error starting qrscanner");
                 return false;
             }
             return true;

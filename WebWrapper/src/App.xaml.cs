@@ -159,7 +159,7 @@ namespace WebWrapper
             ConfigurationManager.Initialise(typeof(App).GetTypeInfo().Assembly.GetManifestResourceStream(@"WebWrapper.App.config"));
 
             // An empty value means no id yet; the new id is stored so later starts reuse it.
-            if ((Preferences.Get("installationId", "")) == "")
+            if (Preferences.Get("installationId", "") == "")
                 Preferences.Set("installationId", Guid.NewGuid().ToString());
 
             string installId = Preferences.Get("installationId", "");

@@ -31,7 +31,7 @@ namespace WebWrapper.PushNotification
                     {
                         if (item.Key == "navigateTo")
                         {
-                            NavigateTo(item.Value.ToString());
+                            NavigateTo(item.Value);
                         }
                     }
                 });

@@ -48,16 +48,16 @@ namespace WebWrapper.HybridWebView
         }
 
         /// <summary>
-        /// Calls are ignored when no callback is registered or the first argument is null; the
-        /// second may be null.
+        /// Calls are ignored when no callback is registered or the call is null; the arguments may
+        /// be null.
         /// </summary>
-        public void InvokeAction(string data1, string data2)
+        public void InvokeAction(string call, string arguments)
         {
-            if (action == null || data1 == null)
+            if (action == null || call == null)
             {
                 return;
             }
-            action.Invoke(data1, data2);
+            action.Invoke(call, arguments);
         }
 
         public void InvokeAction2(string data1, string data2)
